@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using Microsoft.Phone.Controls;
+
+namespace Tile_Painter
+{
+    public partial class Open : PhoneApplicationPage
+    {
+
+        private IsolatedStorageFile m_store;
+
+
+        public Open()
+        {
+            InitializeComponent();
+
+            Init();
+        }
+
+        private void Init()
+        {
+            m_store = IsolatedStorageFile.GetUserStoreForApplication();
+
+            string[] files = m_store.GetFileNames();
+
+            ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
+
+            int topMargin = (int)ContentPanel.Margin.Top;
+            foreach (string file in files)
+            {     
+                TextBlock text = new TextBlock();
+                text.Text = file;
+                text.Margin = new Thickness(0, topMargin, 0, 0);
+                topMargin += 50;
+                text.Tap += new EventHandler<GestureEventArgs>(fileTap);
+                InnerGrid.Children.Add(text);
+            }
+        }
+
+
+        private void fileTap(object sender, GestureEventArgs e)
+        {
+            string filename = ((TextBlock)sender).Text;
+
+            
+            string buildFull = "";
+            string buildPartial = "";
+            string fullTile = "";
+            string backTile = "";
+
+            string fTop = "";
+            string bTop = "";
+
+            using (var cleanStream = new IsolatedStorageFileStream(filename, FileMode.Open, m_store))
+            {
+                using (StreamReader clean = new StreamReader(cleanStream))
+                {
+                        buildFull = clean.ReadLine();
+                        buildPartial = clean.ReadLine();
+                        fullTile = clean.ReadLine();
+                        fTop = clean.ReadLine();
+                        backTile = clean.ReadLine();
+                        bTop = clean.ReadLine();
+                }
+            }
+            NavigationService.Navigate(new Uri("/Designer.xaml?f=" + fullTile + "&fTop=" + fTop + "&b=" + backTile + "&bTop=" + bTop + "&action=" + buildFull + "&actionData=" + buildPartial, UriKind.Relative));
+        }
+
+        private void ContentPanel_Loaded(object sender, RoutedEventArgs e)
+        {
+
+        }
+    }
+}
