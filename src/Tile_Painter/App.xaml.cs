@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using System.Windows.Resources;
-using Microsoft.Phone.Info;
 using System.IO.IsolatedStorage;
 
 namespace Tile_Painter

@@ -3,10 +3,8 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using System.Windows.Threading;
@@ -453,7 +451,7 @@ namespace Tile_Painter
             }
         }
 
-        private void save_Dialog_Click(object sender, RoutedEventArgs e)
+        private void save_Dialog_Click(object sender, EventArgs e)
         {
             ContentPanel.Visibility = Visibility.Collapsed;
             m_ToolBar.Visibility = Visibility.Collapsed;
