@@ -371,7 +371,7 @@ namespace Tile_Painter
 
         private void DrawPoint(Point p, Color c)
         {
-            m_wbCurrent.FillEllipseCentered((int)p.X, (int)p.Y, g_diameter, g_diameter, c);
+            m_wbCurrent.FillEllipseCentered((int)p.X, (int)p.Y, g_diameter / 2, g_diameter / 2, c);
         }
 
         private void m_MainCanvas_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
