@@ -1,8 +1,14 @@
 using System;
+using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Xml.Linq;
+using Microsoft.Phone.Shell;
+using Stubs;
 using Tile_Painter;
 using Xunit;
 
@@ -36,6 +42,45 @@ namespace Tile_Painter.Tests
         public static T Find<T>(string name)
         {
             return (T)((FrameworkElement)Page).FindName(name);
+        }
+
+        // Designer opened from Home, as a person opens it
+        public static Designer Designer()
+        {
+            App();
+            Phone.Click(Find<Button>("button1"));
+            return (Designer)Page;
+        }
+
+        // Save and pin from Designer's app-bar menu, then back from the dialog; the descriptor's lines
+        public static string[] SaveAndPin(string name)
+        {
+            Phone.Click(((Designer)Page).ApplicationBar.MenuItems.Cast<ApplicationBarMenuItem>().Single(i => i.Text == "save and pin"));
+            Find<TextBox>("m_fileName").Text = name;
+            Phone.Click(Find<Button>("button2"));
+            Phone.Back();
+            using (var reader = new StreamReader(IsolatedStorageFile.GetUserStoreForApplication().OpenFile(name, FileMode.Open)))
+            {
+                return reader.ReadToEnd().Split(Environment.NewLine);
+            }
+        }
+
+        // A pixel of a bitmap: premultiplied ARGB
+        public static uint Pixel(ImageSource bitmap, int x, int y)
+        {
+            var b = (WriteableBitmap)bitmap;
+            return (uint)b.Pixels[y * b.PixelWidth + x];
+        }
+
+        // A pixel of the tile's painting on a side ("m_MainImage", "m_BackImage"), and of the preview
+        public static uint Painted(string image, int x, int y)
+        {
+            return Pixel(Find<Image>(image).Source, x, y);
+        }
+
+        public static uint Preview(int x, int y)
+        {
+            return Pixel(((ImageBrush)Find<Canvas>("m_Preview").Background).ImageSource, x, y);
         }
     }
 }
