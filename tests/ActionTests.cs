@@ -7,7 +7,7 @@ namespace Tile_Painter.Tests
 {
     public class ActionTests
     {
-        static void Choose(string action)
+        internal static void Choose(string action)
         {
             Phone.Click(Start.Find<Button>("button1"));
             Phone.Click(Start.Find<RadioButton>(action));
