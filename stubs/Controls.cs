@@ -117,18 +117,15 @@ namespace System.Windows.Controls
     {
         double m_value;
 
-        public double Minimum { get; set; }
-        public double Maximum { get; set; }
-
         public double Value
         {
             get { return m_value; }
             set
             {
-                double old = m_value;
+                bool changed = m_value != value;
                 m_value = value;
-                if (old != value && ValueChanged != null)
-                    ValueChanged(this, new RoutedPropertyChangedEventArgs<double>(old, value));
+                if (changed && ValueChanged != null)
+                    ValueChanged(this, new RoutedPropertyChangedEventArgs<double>());
             }
         }
 

@@ -10,31 +10,13 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode
-    {
-        New,
-        Back
-    }
-
     public class NavigationEventArgs : EventArgs
     {
-        internal NavigationEventArgs(object content, Uri uri, NavigationMode mode, bool isNavigationInitiator)
-        {
-            Content = content;
-            Uri = uri;
-            NavigationMode = mode;
-            IsNavigationInitiator = isNavigationInitiator;
-        }
-
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
-        public bool IsNavigationInitiator { get; private set; }
+        public bool IsNavigationInitiator { get; internal set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public Uri Uri { get; internal set; }
     }
 
     public sealed class NavigationContext
@@ -79,7 +61,7 @@ namespace System.Windows.Navigation
             Type type = Stubs.Xaml.ClassOf(Application.Current.GetType().Assembly, query < 0 ? address : address.Substring(0, query));
             if (type == null)
             {
-                m_frame.RaiseNavigationFailed(new NavigationFailedEventArgs { Uri = source });
+                m_frame.RaiseNavigationFailed(new NavigationFailedEventArgs());
                 return false;
             }
 
@@ -100,7 +82,7 @@ namespace System.Windows.Navigation
 
             if (m_frame.Content != null)
                 m_back.Push(new KeyValuePair<Uri, PhoneApplicationPage>(m_frame.CurrentSource, (PhoneApplicationPage)m_frame.Content));
-            Show(source, page, NavigationMode.New);
+            Show(source, page);
             m_navigating = false;
 
             Uri next = m_next;
@@ -111,13 +93,13 @@ namespace System.Windows.Navigation
         public void GoBack()
         {
             KeyValuePair<Uri, PhoneApplicationPage> entry = m_back.Pop();
-            Show(entry.Key, entry.Value, NavigationMode.Back);
+            Show(entry.Key, entry.Value);
         }
 
-        void Show(Uri source, PhoneApplicationPage page, NavigationMode mode)
+        void Show(Uri source, PhoneApplicationPage page)
         {
             // The app itself navigates, but for the phone's start of the app
-            var e = new NavigationEventArgs(page, source, mode, m_frame.Content != null);
+            var e = new NavigationEventArgs { IsNavigationInitiator = m_frame.Content != null };
             page.NavigationService = this;
             m_frame.Content = page;
             m_frame.CurrentSource = source;

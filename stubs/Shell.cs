@@ -77,8 +77,6 @@ namespace Microsoft.Phone.Shell
 
     public class ApplicationBar
     {
-        public bool IsVisible { get; set; }
-        public bool IsMenuEnabled { get; set; }
         public IList MenuItems { get; } = new List<ApplicationBarMenuItem>();
     }
 
