@@ -86,10 +86,10 @@ namespace System.Windows.Media.Imaging
         }
 
         // A colour as a pixel: premultiplied ARGB
-        internal static int Premultiplied(byte a, byte r, byte g, byte b)
+        internal static int Premultiplied(Color c)
         {
-            int f = a + 1;
-            return a << 24 | (r * f >> 8) << 16 | (g * f >> 8) << 8 | (b * f >> 8);
+            int f = c.A + 1;
+            return c.A << 24 | (c.R * f >> 8) << 16 | (c.G * f >> 8) << 8 | (c.B * f >> 8);
         }
 
         // The pixel at (u, v), each from 0 to 1, the bitmap stretched over that square
@@ -122,7 +122,7 @@ namespace System.Windows.Media.Imaging
             Resize(image.Width, image.Height);
             byte[] d = image.Data;
             for (int i = 0; i < m_pixels.Length; i++)
-                m_pixels[i] = Premultiplied(d[i * 4 + 3], d[i * 4], d[i * 4 + 1], d[i * 4 + 2]);
+                m_pixels[i] = Premultiplied(Color.FromArgb(d[i * 4 + 3], d[i * 4], d[i * 4 + 1], d[i * 4 + 2]));
         }
     }
 
@@ -147,6 +147,7 @@ namespace System.Windows.Media.Imaging
             Resize((int)Math.Round(canvas.Width * scale.ScaleX), (int)Math.Round(canvas.Height * scale.ScaleY));
 
             SolidColorBrush solid = canvas.Background as SolidColorBrush;
+            int background = solid == null ? 0 : Premultiplied(solid.Color);
             ImageBrush brush = canvas.Background as ImageBrush;
             Image[] images = canvas.Children.OfType<Image>().Where(i => i.Visibility == Visibility.Visible && i.Source is BitmapSource).ToArray();
 
@@ -155,10 +156,8 @@ namespace System.Windows.Media.Imaging
                 for (int x = 0; x < PixelWidth; x++)
                 {
                     double cx = (x + 0.5) / scale.ScaleX, cy = (y + 0.5) / scale.ScaleY;
-                    int pixel = 0;
-                    if (solid != null)
-                        pixel = Premultiplied(solid.Color.A, solid.Color.R, solid.Color.G, solid.Color.B);
-                    else if (brush != null && brush.ImageSource is BitmapSource)
+                    int pixel = background;
+                    if (brush != null && brush.ImageSource is BitmapSource)
                         pixel = ((BitmapSource)brush.ImageSource).Sample(cx / canvas.Width, cy / canvas.Height);
 
                     foreach (Image image in images)

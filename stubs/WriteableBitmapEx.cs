@@ -8,7 +8,7 @@ namespace System.Windows.Media.Imaging
     {
         public static void SetPixeli(this WriteableBitmap bmp, int index, Color color)
         {
-            bmp.Pixels[index] = BitmapSource.Premultiplied(color.A, color.R, color.G, color.B);
+            bmp.Pixels[index] = BitmapSource.Premultiplied(color);
         }
 
         public static void Clear(this WriteableBitmap bmp)
@@ -19,7 +19,7 @@ namespace System.Windows.Media.Imaging
         // Fills the ellipse centred on (xc, yc) with the radii xr and yr
         public static void FillEllipseCentered(this WriteableBitmap bmp, int xc, int yc, int xr, int yr, Color color)
         {
-            int pixel = BitmapSource.Premultiplied(color.A, color.R, color.G, color.B);
+            int pixel = BitmapSource.Premultiplied(color);
             long rx = (long)xr * xr, ry = (long)yr * yr;
             for (int y = Math.Max(0, yc - yr); y <= Math.Min(bmp.PixelHeight - 1, yc + yr); y++)
             {

@@ -51,8 +51,9 @@ namespace Tile_Painter.Tests
             Assert.Null(tile.Data.BackBackgroundImage);
             BitmapImage front = Load(tile.Data.BackgroundImage.AbsolutePath);
             Assert.Equal(173, front.PixelWidth);
-            Near(Blue, new WriteableBitmap(front).Pixels[40 * 173 + 40]);
-            Near(PhotoTests.Middle, new WriteableBitmap(front).Pixels[150 * 173 + 150]);
+            int[] pixels = new WriteableBitmap(front).Pixels;
+            Near(Blue, pixels[40 * 173 + 40]);
+            Near(PhotoTests.Middle, pixels[150 * 173 + 150]);
         }
 
         [Fact]
