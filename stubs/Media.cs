@@ -114,11 +114,12 @@ namespace System.Windows.Media.Imaging
 
         public Uri UriSource { get; private set; }
 
-        // Decodes a JPEG or PNG, read from the stream's start
+        // Decodes a JPEG or PNG, read from the stream's current position, as Silverlight does
         public void SetSource(Stream streamSource)
         {
-            streamSource.Position = 0;
-            ImageResult image = ImageResult.FromStream(streamSource, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+            var rest = new MemoryStream();
+            streamSource.CopyTo(rest);
+            ImageResult image = ImageResult.FromMemory(rest.ToArray(), StbImageSharp.ColorComponents.RedGreenBlueAlpha);
             Resize(image.Width, image.Height);
             byte[] d = image.Data;
             for (int i = 0; i < m_pixels.Length; i++)

@@ -30,6 +30,10 @@ namespace Tile_Painter.Tests
             box.Text = "http://www.example.com";
             Phone.Click(Start.Find<Button>("button12"));
             Assert.Equal(new[] { "web", "http://www.example.com" }, Start.SaveAndPin("b")[0..2]);
+            Phone.Click(Start.Find<Button>("button1"));
+            box.Text = "http://www.example.org";
+            Phone.Click(Start.Find<Button>("button12"));
+            Assert.Equal(new[] { "web", "http://www.example.org" }, Start.SaveAndPin("b")[0..2]);
 
             Choose("call");
             Phone.ChoosePhoneNumber("5550100", "Ann");

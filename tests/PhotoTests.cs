@@ -27,6 +27,7 @@ namespace Tile_Painter.Tests
             }
             var stream = new MemoryStream();
             new ImageWriter().WritePng(rgba, width, height, ColorComponents.RedGreenBlueAlpha, stream);
+            stream.Position = 0;
             return stream;
         }
 

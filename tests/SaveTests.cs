@@ -28,25 +28,43 @@ namespace Tile_Painter.Tests
             Assert.All(new[] { 0, 8, 16 }, s => Assert.InRange((pixel >> s & 0xFF) - (int)(expected >> s & 0xFF), -12, 12));
         }
 
+        // What the example start prints as a launcher runs, given a tile's address; Home shows after it
+        static string Launch(string address)
+        {
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                App app = Start.App(address);
+                Assert.IsType<Home>(app.RootFrame.Content);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         [Fact]
         public void SaveAndPinStoresTheTileAndPinsItsImage()
         {
             Start.Designer();
             Phone.Tap(Start.Find<Canvas>("m_MainCanvas"), 100, 100);
             Phone.Click(Start.Find<Button>("m_Background"));
-            Phone.ChoosePhoto(PhotoTests.Photo(80, 40));
+            Phone.ChoosePhoto(PhotoTests.Photo(20, 10));
             ActionTests.Choose("web");
-            Start.Find<TextBox>("m_actionTB").Text = "http://www.example.com";
+            Start.Find<TextBox>("m_actionTB").Text = "http://www.example.com/?a=1&b=2";
             Phone.Click(Start.Find<Button>("button12"));
 
             string[] lines = Start.SaveAndPin("tile");
 
-            Assert.Equal(new[] { "web", "http://www.example.com", "/Shared/ShellContent/tilef.jpg", "/Shared/ShellContent/tilefTop.jpg", "" }, lines);
+            Assert.Equal(new[] { "web", "http://www.example.com/?a=1&b=2", "/Shared/ShellContent/tilef.jpg", "/Shared/ShellContent/tilefTop.jpg", "" }, lines);
             Assert.Equal(437, Load("/Shared/ShellContent/tilef.jpg").PixelWidth);
             Assert.Equal(437, Load("/Shared/ShellContent/tilefTop.jpg").PixelWidth);
 
             ShellTile tile = ShellTile.ActiveTiles.Last();
-            Assert.Matches(@"^/MainPage\.xaml\?rand=\d+&launch=web&launchData=http://www\.example\.com$", tile.NavigationUri.OriginalString);
+            Assert.Matches(@"^/MainPage\.xaml\?rand=\d+&launch=web&launchData=", tile.NavigationUri.OriginalString);
             Assert.Equal("isostore:/Shared/ShellContent/tile.jpg", tile.Data.BackgroundImage.OriginalString);
             Assert.Null(tile.Data.BackBackgroundImage);
             BitmapImage front = Load(tile.Data.BackgroundImage.AbsolutePath);
@@ -54,6 +72,7 @@ namespace Tile_Painter.Tests
             int[] pixels = new WriteableBitmap(front).Pixels;
             Near(Blue, pixels[40 * 173 + 40]);
             Near(PhotoTests.Middle, pixels[150 * 173 + 150]);
+            Assert.Equal("WebBrowserTask http://www.example.com/?a=1&b=2" + Environment.NewLine, Launch(tile.NavigationUri.OriginalString));
         }
 
         [Fact]
@@ -68,7 +87,7 @@ namespace Tile_Painter.Tests
             Phone.Click(Start.Find<Button>("m_ReverseButton"));
             Phone.Tap(Start.Find<Canvas>("m_BackCanvas"), 200, 200);
             ActionTests.Choose("call");
-            Phone.ChoosePhoneNumber("5550100", "Ann");
+            Phone.ChoosePhoneNumber("5550100", "Ann & Bob");
             Phone.Click(Start.Find<Button>("button12"));
             Assert.Equal(7, Start.SaveAndPin("tile").Length);
             Assert.NotNull(ShellTile.ActiveTiles.Last().Data.BackBackgroundImage);
@@ -86,7 +105,7 @@ namespace Tile_Painter.Tests
             Assert.Equal("Flip to back", Start.Find<Button>("m_ReverseButton").Content);
             Assert.Equal(Red, Start.Painted("m_BackImage", 200, 200));
             Assert.True(Start.Find<RadioButton>("call").IsChecked);
-            Assert.Equal("Ann", Start.Find<TextBox>("m_actionTB").Text);
+            Assert.Equal("Ann & Bob", Start.Find<TextBox>("m_actionTB").Text);
         }
 
         [Theory]
@@ -98,19 +117,7 @@ namespace Tile_Painter.Tests
         [InlineData("market&launchData=", "MarketplaceHubTask Applications")]
         public void TileAddressRunsItsActionThenShowsHome(string launch, string launched)
         {
-            TextWriter console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                App app = Start.App("/MainPage.xaml?rand=7&launch=" + launch);
-                Assert.IsType<Home>(app.RootFrame.Content);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Equal(launched + Environment.NewLine, output.ToString());
+            Assert.Equal(launched + Environment.NewLine, Launch("/MainPage.xaml?rand=7&launch=" + launch));
         }
     }
 }

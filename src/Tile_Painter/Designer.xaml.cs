@@ -469,6 +469,8 @@ namespace Tile_Painter
 
         private void save(string p)
         {
+            m_stream.Position = 0;
+            m_bstream.Position = 0;
             BitmapImage ms = new BitmapImage();
             if (m_stream.Length != 0)
                 ms.SetSource(m_stream);
@@ -602,7 +604,7 @@ namespace Tile_Painter
             // Create the page that should be opened when the user taps the tile
             Random r = new Random();
             int i = r.Next(1000);
-            string action = "&launch=" + m_action + "&launchData=" + m_actionData;
+            string action = "&launch=" + m_action + "&launchData=" + Uri.EscapeDataString(m_actionData);
             string pageTile = "/MainPage.xaml?rand=" + i + action;
 
             // Create the tile
@@ -648,7 +650,7 @@ namespace Tile_Painter
 
                 UpdatePreview();
 
-                MemoryStream m = new MemoryStream(wb.ToByteArray());
+                MemoryStream m = new MemoryStream();
                 WriteableBitmap wb2 = new WriteableBitmap(wb);
                 wb2.SaveJpeg(m, wb.PixelWidth, wb.PixelHeight, 0, 100);
 
@@ -921,7 +923,7 @@ namespace Tile_Painter
 
         private void action_save_Click(object sender, RoutedEventArgs e)
         {
-            if (m_actionData == "")
+            if (m_actionData == "" || m_action == "web" || m_action == "map")
                 m_actionData = m_actionTB.Text;
 
             ContentPanel.Visibility = Visibility.Visible;

@@ -67,7 +67,7 @@ namespace Tile_Painter
                         bTop = clean.ReadLine();
                 }
             }
-            NavigationService.Navigate(new Uri("/Designer.xaml?f=" + fullTile + "&fTop=" + fTop + "&b=" + backTile + "&bTop=" + bTop + "&action=" + buildFull + "&actionData=" + buildPartial, UriKind.Relative));
+            NavigationService.Navigate(new Uri("/Designer.xaml?f=" + Uri.EscapeDataString(fullTile) + "&fTop=" + Uri.EscapeDataString(fTop) + "&b=" + Uri.EscapeDataString(backTile ?? "") + "&bTop=" + Uri.EscapeDataString(bTop ?? "") + "&action=" + Uri.EscapeDataString(buildFull) + "&actionData=" + Uri.EscapeDataString(buildPartial), UriKind.Relative));
         }
 
         private void ContentPanel_Loaded(object sender, RoutedEventArgs e)
