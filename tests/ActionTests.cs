@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Stubs;
@@ -47,6 +48,11 @@ namespace Tile_Painter.Tests
             Phone.Click(Start.Find<Button>("button12"));
             Assert.Equal(new[] { "email", "ann@example.com" }, Start.SaveAndPin("d")[0..2]);
             Assert.False(Start.Find<RadioButton>("call").IsChecked);
+
+            Phone.Back();
+            Phone.Click(Start.Find<Button>("button2"));
+            Phone.Tap(Start.Find<Grid>("InnerGrid").Children.OfType<TextBlock>().First(t => t.Text == "a"), 10, 10);
+            Assert.True(Start.Find<RadioButton>("text").IsChecked);
         }
     }
 }

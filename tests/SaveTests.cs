@@ -110,6 +110,7 @@ namespace Tile_Painter.Tests
 
         [Theory]
         [InlineData("call&launchData=5550100|Ann", "PhoneCallTask 5550100 Ann")]
+        [InlineData("call&launchData=", "PhoneCallTask  ")]
         [InlineData("text&launchData=5550100|Ann", "SmsComposeTask 5550100")]
         [InlineData("email&launchData=ann@example.com", "EmailComposeTask ann@example.com")]
         [InlineData("web&launchData=http://www.example.com", "WebBrowserTask http://www.example.com/")]

@@ -288,13 +288,13 @@ namespace Tile_Painter
             if (m_action == "call")
             {
                 call.IsChecked = true;
-                m_actionTB.Text = m_actionData.Split('|')[1];
+                m_actionTB.Text = m_actionData.Substring(m_actionData.IndexOf('|') + 1);
                 action_Checked(call, null);
             }
             else if (m_action == "text")
             {
                 text.IsChecked = true;
-                m_actionTB.Text = m_actionData.Split('|')[1];
+                m_actionTB.Text = m_actionData.Substring(m_actionData.IndexOf('|') + 1);
                 action_Checked(text, null);
             }
             else if (m_action == "email")
