@@ -64,7 +64,7 @@ namespace Tile_Painter.Tests
             Assert.Equal(437, Load("/Shared/ShellContent/tilefTop.jpg").PixelWidth);
 
             ShellTile tile = ShellTile.ActiveTiles.Last();
-            Assert.Matches(@"^/MainPage\.xaml\?rand=\d+&launch=web&launchData=", tile.NavigationUri.OriginalString);
+            Assert.Matches(@"^/MainPage\.xaml\?rand=\d+&launch=web&launchData=http%3A%2F%2Fwww\.example\.com%2F%3Fa%3D1%26b%3D2$", tile.NavigationUri.OriginalString);
             Assert.Equal("isostore:/Shared/ShellContent/tile.jpg", tile.Data.BackgroundImage.OriginalString);
             Assert.Null(tile.Data.BackBackgroundImage);
             BitmapImage front = Load(tile.Data.BackgroundImage.AbsolutePath);

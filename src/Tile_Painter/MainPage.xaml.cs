@@ -46,7 +46,7 @@ namespace Tile_Painter
                         PhoneCallTask phoneCallTask = new PhoneCallTask();
                         string[] data = response.Split('|');
                         phoneCallTask.PhoneNumber = data[0];
-                        phoneCallTask.DisplayName = data[data.Length - 1];
+                        phoneCallTask.DisplayName = response.Substring(response.IndexOf('|') + 1);
                         phoneCallTask.Show();
                     }
                 }
