@@ -47,27 +47,27 @@ namespace Tile_Painter
             string filename = ((TextBlock)sender).Text;
 
             
-            string buildFull = "";
-            string buildPartial = "";
-            string fullTile = "";
+            string action = "";
+            string actionData = "";
+            string frontTile = "";
             string backTile = "";
 
             string fTop = "";
             string bTop = "";
 
-            using (var cleanStream = new IsolatedStorageFileStream(filename, FileMode.Open, m_store))
+            using (var fileStream = new IsolatedStorageFileStream(filename, FileMode.Open, m_store))
             {
-                using (StreamReader clean = new StreamReader(cleanStream))
+                using (StreamReader reader = new StreamReader(fileStream))
                 {
-                        buildFull = clean.ReadLine();
-                        buildPartial = clean.ReadLine();
-                        fullTile = clean.ReadLine();
-                        fTop = clean.ReadLine();
-                        backTile = clean.ReadLine();
-                        bTop = clean.ReadLine();
+                        action = reader.ReadLine();
+                        actionData = reader.ReadLine();
+                        frontTile = reader.ReadLine();
+                        fTop = reader.ReadLine();
+                        backTile = reader.ReadLine();
+                        bTop = reader.ReadLine();
                 }
             }
-            NavigationService.Navigate(new Uri("/Designer.xaml?f=" + Uri.EscapeDataString(fullTile) + "&fTop=" + Uri.EscapeDataString(fTop) + "&b=" + Uri.EscapeDataString(backTile ?? "") + "&bTop=" + Uri.EscapeDataString(bTop ?? "") + "&action=" + Uri.EscapeDataString(buildFull) + "&actionData=" + Uri.EscapeDataString(buildPartial), UriKind.Relative));
+            NavigationService.Navigate(new Uri("/Designer.xaml?f=" + Uri.EscapeDataString(frontTile) + "&fTop=" + Uri.EscapeDataString(fTop) + "&b=" + Uri.EscapeDataString(backTile ?? "") + "&bTop=" + Uri.EscapeDataString(bTop ?? "") + "&action=" + Uri.EscapeDataString(action) + "&actionData=" + Uri.EscapeDataString(actionData), UriKind.Relative));
         }
 
         private void ContentPanel_Loaded(object sender, RoutedEventArgs e)
