@@ -59,9 +59,9 @@ namespace Tile_Painter
             byte[] photoAsBytes;
 
             #region open file
-            using (var fileStream = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream f = fileStream.OpenFile(fileName, FileMode.Open, FileAccess.Read))
+                using (IsolatedStorageFileStream f = store.OpenFile(fileName, FileMode.Open, FileAccess.Read))
                 {
                     photoAsBytes = new byte[f.Length];
                     f.Read(photoAsBytes, 0, photoAsBytes.Length);
@@ -496,11 +496,11 @@ namespace Tile_Painter
                     mss2 = new WriteableBitmap(mss);
             }
             
-            using (var fileStream = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 string path = "/Shared/ShellContent/" + p + "f.jpg";
 
-                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
                     if(ms2 != null)
                         ms2.SaveJpeg(file, 437, 437, 0, 100);
@@ -509,7 +509,7 @@ namespace Tile_Painter
 
                 path = "/Shared/ShellContent/" + p + "fTop.jpg";
 
-                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
                     m_wb.WritePNG(file);
                 }
@@ -518,7 +518,7 @@ namespace Tile_Painter
                 {
                     path = "/Shared/ShellContent/" + p + "b.jpg";
 
-                    using (IsolatedStorageFileStream bitmapFile = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                    using (IsolatedStorageFileStream bitmapFile = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                     {
                         if(mss2 != null)
                             mss2.SaveJpeg(bitmapFile, 437, 437, 0, 100);
@@ -526,7 +526,7 @@ namespace Tile_Painter
 
                     path = "/Shared/ShellContent/" + p + "bTop.jpg";
 
-                    using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                    using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                     {
                         m_wbBack.WritePNG(file);
                     }
@@ -534,7 +534,7 @@ namespace Tile_Painter
 
 
                 string fileName = p;
-                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
                     using (StreamWriter sw = new StreamWriter(file))
                     {
@@ -561,14 +561,14 @@ namespace Tile_Painter
             WriteableBitmap mb = new WriteableBitmap(m_BackCanvas, null);            
 
             #region save images
-            using (var fileStream = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 #region front
                 // Create the file
                 string path = "/Shared/ShellContent/" + p + ".jpg";
 
                 // Save the image to IsolatedStorage
-                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
                     mf.SaveJpeg(file, 173, 173, 0, 100);
                 }
@@ -581,7 +581,7 @@ namespace Tile_Painter
                     path = "/Shared/ShellContent/" + p + "_back.jpg";
 
                     // Save the image to IsolatedStorage
-                    using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, fileStream))
+                    using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                     {
                         mb.SaveJpeg(file, 173, 173, 0, 100);
                     }
