@@ -467,47 +467,47 @@ namespace Tile_Painter
             pin(m_fileName.Text);
         }
 
-        private void save(string p)
+        private void save(string fileName)
         {
             m_stream.Position = 0;
             m_bstream.Position = 0;
-            BitmapImage ms = new BitmapImage();
+            BitmapImage frontImage = new BitmapImage();
             if (m_stream.Length != 0)
-                ms.SetSource(m_stream);
+                frontImage.SetSource(m_stream);
 
-            BitmapImage mss = null;
+            BitmapImage backImage = null;
             if (m_BackClicked)
             {
                 if (m_bstream.Length != 0)
                 {
-                    mss = new BitmapImage();
-                    mss.SetSource(m_bstream);
+                    backImage = new BitmapImage();
+                    backImage.SetSource(m_bstream);
                 }
             }
 
-            WriteableBitmap ms2 = null;
+            WriteableBitmap frontBitmap = null;
             if (m_stream.Length != 0)
-                ms2 = new WriteableBitmap(ms);
+                frontBitmap = new WriteableBitmap(frontImage);
 
-            WriteableBitmap mss2 = null;
+            WriteableBitmap backBitmap = null;
             if (m_BackClicked)
             {
                 if (m_bstream.Length != 0)
-                    mss2 = new WriteableBitmap(mss);
+                    backBitmap = new WriteableBitmap(backImage);
             }
             
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                string path = "/Shared/ShellContent/" + p + "f.jpg";
+                string path = "/Shared/ShellContent/" + fileName + "f.jpg";
 
                 using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
-                    if(ms2 != null)
-                        ms2.SaveJpeg(file, 437, 437, 0, 100);
+                    if(frontBitmap != null)
+                        frontBitmap.SaveJpeg(file, 437, 437, 0, 100);
                 }
 
 
-                path = "/Shared/ShellContent/" + p + "fTop.jpg";
+                path = "/Shared/ShellContent/" + fileName + "fTop.jpg";
 
                 using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
@@ -516,15 +516,15 @@ namespace Tile_Painter
 
                 if (m_BackClicked)
                 {
-                    path = "/Shared/ShellContent/" + p + "b.jpg";
+                    path = "/Shared/ShellContent/" + fileName + "b.jpg";
 
                     using (IsolatedStorageFileStream bitmapFile = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                     {
-                        if(mss2 != null)
-                            mss2.SaveJpeg(bitmapFile, 437, 437, 0, 100);
+                        if(backBitmap != null)
+                            backBitmap.SaveJpeg(bitmapFile, 437, 437, 0, 100);
                     }
 
-                    path = "/Shared/ShellContent/" + p + "bTop.jpg";
+                    path = "/Shared/ShellContent/" + fileName + "bTop.jpg";
 
                     using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                     {
@@ -533,26 +533,25 @@ namespace Tile_Painter
                 }
 
 
-                string fileName = p;
                 using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
                 {
                     using (StreamWriter sw = new StreamWriter(file))
                     {
                         sw.WriteLine(m_action);
                         sw.WriteLine(m_actionData);
-                        sw.WriteLine("/Shared/ShellContent/" + p + "f.jpg");
-                        sw.WriteLine("/Shared/ShellContent/" + p + "fTop.jpg");
+                        sw.WriteLine("/Shared/ShellContent/" + fileName + "f.jpg");
+                        sw.WriteLine("/Shared/ShellContent/" + fileName + "fTop.jpg");
                         if (m_BackClicked)
                         {
-                            sw.WriteLine("/Shared/ShellContent/" + p + "b.jpg");
-                            sw.WriteLine("/Shared/ShellContent/" + p + "bTop.jpg");
+                            sw.WriteLine("/Shared/ShellContent/" + fileName + "b.jpg");
+                            sw.WriteLine("/Shared/ShellContent/" + fileName + "bTop.jpg");
                         }
                     }
                 }
             }
         }
 
-        private void pin(string p)
+        private void pin(string fileName)
         {
             // Create the front tile image
             WriteableBitmap mf = new WriteableBitmap(m_MainCanvas, null);
@@ -565,7 +564,7 @@ namespace Tile_Painter
             {
                 #region front
                 // Create the file
-                string path = "/Shared/ShellContent/" + p + ".jpg";
+                string path = "/Shared/ShellContent/" + fileName + ".jpg";
 
                 // Save the image to IsolatedStorage
                 using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
@@ -578,7 +577,7 @@ namespace Tile_Painter
                 if (m_BackClicked)
                 {
                     // Create the file
-                    path = "/Shared/ShellContent/" + p + "_back.jpg";
+                    path = "/Shared/ShellContent/" + fileName + "_back.jpg";
 
                     // Save the image to IsolatedStorage
                     using (IsolatedStorageFileStream file = new IsolatedStorageFileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, store))
@@ -595,11 +594,11 @@ namespace Tile_Painter
             StandardTileData newTileData = new StandardTileData();
 
             // Set the tile's front requisite properties
-            newTileData.BackgroundImage = new Uri("isostore:/Shared/ShellContent/" + p + ".jpg", UriKind.Absolute);
+            newTileData.BackgroundImage = new Uri("isostore:/Shared/ShellContent/" + fileName + ".jpg", UriKind.Absolute);
 
             // Set the tile's back requisite properties
             if (m_BackClicked)
-                newTileData.BackBackgroundImage = new Uri("isostore:/Shared/ShellContent/" + p + "_back.jpg", UriKind.Absolute);
+                newTileData.BackBackgroundImage = new Uri("isostore:/Shared/ShellContent/" + fileName + "_back.jpg", UriKind.Absolute);
             
             // Create the page that should be opened when the user taps the tile
             Random r = new Random();
