@@ -664,27 +664,27 @@ namespace Tile_Painter
             }
         }
 
-        private Size CalculateSourceDimensions(double srcHeight, double srcWidth, double destHeight, double destWidth)
+        private Size CalculateSourceDimensions(double srcWidth, double srcHeight, double destWidth, double destHeight)
         {
-            var srcRatio = (double)(srcWidth / srcHeight);
-            var destRatio = (double)(destWidth / destHeight);
+            var srcRatio = srcHeight / srcWidth;
+            var destRatio = destHeight / destWidth;
 
             if (srcRatio == destRatio)
-                return new Size(srcHeight, srcWidth);
+                return new Size(srcWidth, srcHeight);
 
-            double calHeight = srcHeight;
             double calWidth = srcWidth;
+            double calHeight = srcHeight;
 
             if (destRatio > srcRatio)
             {
-                calHeight = srcWidth * (destHeight / destWidth);
+                calWidth = srcHeight * (destWidth / destHeight);
             }
             else if (destRatio < srcRatio)
             {
-                calWidth = srcHeight * destRatio;
+                calHeight = srcWidth * destRatio;
             }
 
-            return new Size(calHeight, calWidth);
+            return new Size(calWidth, calHeight);
         }
 
         private void m_Clear_Click(object sender, RoutedEventArgs e)
