@@ -395,9 +395,9 @@ namespace Tile_Painter
 
         private void DrawLine(Point begin, Point end, Color c)
         {
-            bool isXAxisLonger = Math.Abs(end.Y - begin.Y) > Math.Abs(end.X - begin.X);
+            bool isYAxisLonger = Math.Abs(end.Y - begin.Y) > Math.Abs(end.X - begin.X);
 
-            if (isXAxisLonger)
+            if (isYAxisLonger)
             {
                 double tmp;
 
@@ -432,7 +432,7 @@ namespace Tile_Painter
             for (int x = (int)begin.X; x < end.X; x += g_diameter / 2)
             {
                 Point p;
-                if (isXAxisLonger)
+                if (isYAxisLonger)
                 {
                     p = new Point(y, x);
                 }
