@@ -116,17 +116,17 @@ namespace Tile_Painter
                     BitmapImage bi = getBitmap(fileNameNav, true, false);
                     if (bi != null)
                     {
-                        WriteableBitmap pstream = new WriteableBitmap(bi);
+                        WriteableBitmap wb = new WriteableBitmap(bi);
 
-                        Size sd = CalculateSourceDimensions(pstream.PixelWidth, pstream.PixelHeight, m_MainCanvas.Width, m_MainCanvas.Height);
+                        Size sd = CalculateSourceDimensions(wb.PixelWidth, wb.PixelHeight, m_MainCanvas.Width, m_MainCanvas.Height);
 
-                        double x = (pstream.PixelWidth - sd.Width) / 2;
-                        double y = (pstream.PixelHeight - sd.Height) / 2;
+                        double x = (wb.PixelWidth - sd.Width) / 2;
+                        double y = (wb.PixelHeight - sd.Height) / 2;
 
-                        pstream = pstream.Crop((int)x, (int)y, (int)sd.Width, (int)sd.Height);
+                        wb = wb.Crop((int)x, (int)y, (int)sd.Width, (int)sd.Height);
 
                         ImageBrush p = new ImageBrush();
-                        p.ImageSource = pstream;
+                        p.ImageSource = wb;
 
                         m_MainCanvas.Background = p;
 
@@ -650,8 +650,7 @@ namespace Tile_Painter
                 UpdatePreview();
 
                 MemoryStream m = new MemoryStream();
-                WriteableBitmap wb2 = new WriteableBitmap(wb);
-                wb2.SaveJpeg(m, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                wb.SaveJpeg(m, wb.PixelWidth, wb.PixelHeight, 0, 100);
 
                 if (m_CanvasShowing == m_MainCanvas)
                 {
