@@ -10,7 +10,9 @@ namespace System.Windows.Media.Imaging
     {
         public static void WritePNG(this WriteableBitmap bmp, Stream stream)
         {
-            new ImageWriter().WritePng(bmp.ToByteArray(), bmp.PixelWidth, bmp.PixelHeight, ColorComponents.RedGreenBlueAlpha, stream);
+            byte[] bytes = new byte[bmp.Pixels.Length * 4];
+            Buffer.BlockCopy(bmp.Pixels, 0, bytes, 0, bytes.Length);
+            new ImageWriter().WritePng(bytes, bmp.PixelWidth, bmp.PixelHeight, ColorComponents.RedGreenBlueAlpha, stream);
         }
     }
 }

@@ -38,13 +38,5 @@ namespace System.Windows.Media.Imaging
                 Array.Copy(bmp.Pixels, (y + row) * bmp.PixelWidth + x, result.Pixels, row * width, width);
             return result;
         }
-
-        // The pixels' bytes in memory order
-        public static byte[] ToByteArray(this WriteableBitmap bmp)
-        {
-            byte[] bytes = new byte[bmp.Pixels.Length * 4];
-            Buffer.BlockCopy(bmp.Pixels, 0, bytes, 0, bytes.Length);
-            return bytes;
-        }
     }
 }
